@@ -157,7 +157,7 @@ namespace TELTEVAN{
             Writer.Write(ToWrite);
             ToWrite = MakeByteArray("2",4,true,false);
             Writer.Write(ToWrite);
-            ToWrite = MakeByteArray(("" + CrapArray.Length),4,true,false);
+            ToWrite = MakeByteArray(TELTEVAN.Math.ToHex("" + CrapArray.Length),4,true,false);
             Writer.Write(ToWrite);
             
             for (int i=0; i < CrapArray.Length; i++){
