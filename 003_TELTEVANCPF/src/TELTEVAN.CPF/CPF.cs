@@ -169,7 +169,7 @@ namespace TELTEVAN
 						}
 						else
 						{
-							value = CPF.MakeByteArray(array[2], 4, true, false);
+							value = CPF.MakeByteArray(System.BitConverter.SingleToInt32Bits(float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture)).ToString("X8"), 4, true, false);
 							binaryWriter.Write(value);
 						}
 					}
