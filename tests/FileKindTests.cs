@@ -41,6 +41,7 @@ public class FileKindTests : IDisposable
 			string DatPath = PathOf("texture" + WithMarker);
 			File.WriteAllBytes(DatPath, Join(new byte[52], new byte[] { 0, 0, 0, 4 }, WithMarker ? new byte[] { 1 } : new byte[0], "tex1",
 				BitConverter.GetBytes(64), BitConverter.GetBytes(32), new byte[25], new byte[] { 0 }, BitConverter.GetBytes(Data.Length), Data));
+			File.SetAttributes(DatPath, FileAttributes.ReadOnly);
 			Assert.Equal(64, TXTR.FetchWidth(DatPath));
 			Assert.Equal(32, TXTR.FetchHeight(DatPath));
 			Assert.Equal(5, TXTR.FetchImageSize(DatPath));
@@ -51,9 +52,12 @@ public class FileKindTests : IDisposable
 	[Fact]
 	public void ThreeIDRWritesAndReadsBack()
 	{
-		string[] Entries = new string[12];
+		string[] Entries = new string[13];
 		for (int i = 0; i < Entries.Length; i++) Entries[i] = "AC506764,1C050000,00000001," + i.ToString("X8");
+		ThreeIDR.Create3IDR(Entries, PathOf("refs.3idr"));
+		Array.Resize(ref Entries, 12);
 		string DatPath = ThreeIDR.Create3IDR(Entries, PathOf("refs.3idr"));
+		File.SetAttributes(DatPath, FileAttributes.ReadOnly);
 		Assert.True(ThreeIDR.Valid3IDR(DatPath));
 		Assert.Equal(2, ThreeIDR.FetchVersion(DatPath));
 		Assert.Equal(12, ThreeIDR.FetchCount(DatPath));
@@ -72,10 +76,12 @@ public class FileKindTests : IDisposable
 		string[] Expected = { "int,age,32", "string,name,Bob", "float,scale,1.5", "boolean,male,true" };
 		foreach (string Xml in new string[] { "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + Body, Body })
 		{
-			File.WriteAllText(PathOf("props.xml"), Xml);
-			Assert.Equal(Expected, CPF.FetchXMLArray(PathOf("props.xml")));
+			File.WriteAllText(PathOf("props.xml" + Xml.Length), Xml);
+			File.SetAttributes(PathOf("props.xml" + Xml.Length), FileAttributes.ReadOnly);
+			Assert.Equal(Expected, CPF.FetchXMLArray(PathOf("props.xml" + Xml.Length)));
 		}
 		string DatPath = CPF.CreateCPF(Expected, PathOf("props.cpf"));
+		File.SetAttributes(DatPath, FileAttributes.ReadOnly);
 		Assert.True(CPF.ValidCPF(DatPath));
 		Assert.Equal(4, CPF.FetchCount(DatPath));
 		byte[] Want = Join(new byte[] { 0xE0, 0x50, 0xE7, 0xCB, 2, 0, 4, 0, 0, 0 },
@@ -90,7 +96,10 @@ public class FileKindTests : IDisposable
 	public void STRWritesAndReadsBack()
 	{
 		string[] Entries = { "Hello~!SEP!~greeting", "World~!SEP!~" };
+		STR.CreateSTR(new string[] { "Goodbye~!SEP!~a longer farewell", "World~!SEP!~", "Again~!SEP!~" }, PathOf("strings.str"));
 		string DatPath = STR.CreateSTR(Entries, PathOf("strings.str"));
+		File.SetAttributes(DatPath, FileAttributes.ReadOnly);
+		Assert.Equal(68 + 16 + 8, new FileInfo(DatPath).Length);
 		Assert.True(STR.ValidSTR(DatPath));
 		Assert.Equal(2, STR.FetchCount(DatPath));
 		Assert.Equal(Entries, STR.FetchArray(DatPath));

@@ -10,7 +10,7 @@ namespace TELTEVAN
       public static long FetchCount(string DatPath)
       {
          if (!ValidSTR(DatPath)) return 0;
-         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
          System.IO.BinaryReader Br = new System.IO.BinaryReader(Fs);
          byte[] Nextb = new byte[2];
          
@@ -31,7 +31,7 @@ namespace TELTEVAN
       /// <returns>Valid?</returns>
       public static bool ValidSTR(string DatPath)
       {
-         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
          System.IO.BinaryReader Br = new System.IO.BinaryReader(Fs);
          
          Br.BaseStream.Position = 64;
@@ -67,7 +67,7 @@ namespace TELTEVAN
          
          string[] StringArray = new string[FetchCount(DatPath)];
          long EntryCount = FetchCount(DatPath);
-         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
          System.IO.BinaryReader Br = new System.IO.BinaryReader(Fs);
          byte[] Nextb;
          string Entry = "";
@@ -140,7 +140,7 @@ namespace TELTEVAN
       {
          // Create STR
          long EntryCount = DataArray.Length;
-         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+         System.IO.FileStream Fs = new System.IO.FileStream(DatPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
          System.IO.BinaryWriter Bw = new System.IO.BinaryWriter (Fs);
          byte[] Nextb;
          string tSTR;

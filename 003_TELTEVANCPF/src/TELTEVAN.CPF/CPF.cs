@@ -6,7 +6,7 @@ namespace TELTEVAN
 		{
 			if (CPF.ValidCPF(DatPath))
 			{
-				System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+				System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 				System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 				byte[] array = new byte[4];
 				fileStream.Position = 6L;
@@ -20,7 +20,7 @@ namespace TELTEVAN
 		}
 		public static bool ValidCPF(string DatPath)
 		{
-			System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+			System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 			byte[] bytes = new byte[4];
 			bytes = binaryReader.ReadBytes(4);
@@ -36,7 +36,7 @@ namespace TELTEVAN
 		}
 		public static string[] FetchXMLArray(string DatPath)
 		{
-			System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+			System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 			System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 			byte[] bytes = new byte[(int)fileStream.Length];
 			bytes = binaryReader.ReadBytes((int)fileStream.Length);

@@ -8,7 +8,7 @@ public class TXTR
 {
 	public static int FetchWidth(string DatPath)
 	{
-		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader(fs);
 		byte[] bytelen = new byte[4];
 		byte chk = 0;
@@ -25,7 +25,7 @@ public class TXTR
 	}
 	public static int FetchHeight(string DatPath)
 	{
-		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader(fs);
 		byte[] bytelen = new byte[4];
 		byte chk = 0;
@@ -42,7 +42,7 @@ public class TXTR
 	}
 	public static int FetchImageSize(string DatPath)
 	{
-		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader(fs);
 		byte[] bytelen = new byte[4];
 		byte chk = 0;
@@ -67,7 +67,7 @@ public class TXTR
 	}
 	public static byte[] FetchImage(string DatPath)
 	{
-		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+		FileStream fs = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
 		BinaryReader reader = new BinaryReader(fs);
 		byte[] bytelen = new byte[4];
 		byte chk = 0;

@@ -7,7 +7,7 @@ namespace TELTEVAN{
 
         public static bool Valid3IDR(string DatPath){
             // validate 3IDR file
-            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite); 
+            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.Read); 
             BinaryReader Reader = new BinaryReader(myStream);
             
             byte[] ToRead = new byte[4];
@@ -31,7 +31,7 @@ namespace TELTEVAN{
             
             if (!Valid3IDR(DatPath)) return 0;
 
-            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
             BinaryReader Reader = new BinaryReader(myStream);
             
             byte[] ToRead = new byte[4];
@@ -49,7 +49,7 @@ namespace TELTEVAN{
             
             if (!Valid3IDR(DatPath)) return 0;
 
-            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.ReadWrite);
+            FileStream myStream = new FileStream(DatPath, FileMode.Open, FileAccess.Read);
             BinaryReader Reader = new BinaryReader(myStream);
             
             byte[] ToRead = new byte[4];
@@ -150,7 +150,7 @@ namespace TELTEVAN{
 
         public static string Create3IDR(string[] CrapArray, string Path){
 
-            FileStream myStream = new FileStream(Path, FileMode.OpenOrCreate, FileAccess.ReadWrite); 
+            FileStream myStream = new FileStream(Path, FileMode.Create, FileAccess.ReadWrite); 
             BinaryWriter Writer = new BinaryWriter(myStream);
             
             byte[] ToWrite = MakeByteArray("DEADBEEF",0,true,false);
