@@ -76,9 +76,10 @@ public class FileKindTests : IDisposable
 		string[] Expected = { "int,age,32", "string,name,Bob", "float,scale,1.5", "boolean,male,true" };
 		foreach (string Xml in new string[] { "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" + Body, Body })
 		{
-			File.WriteAllText(PathOf("props.xml" + Xml.Length), Xml);
-			File.SetAttributes(PathOf("props.xml" + Xml.Length), FileAttributes.ReadOnly);
-			Assert.Equal(Expected, CPF.FetchXMLArray(PathOf("props.xml" + Xml.Length)));
+			string XmlPath = PathOf("props.xml" + Xml.Length);
+			File.WriteAllText(XmlPath, Xml);
+			File.SetAttributes(XmlPath, FileAttributes.ReadOnly);
+			Assert.Equal(Expected, CPF.FetchXMLArray(XmlPath));
 		}
 		string DatPath = CPF.CreateCPF(Expected, PathOf("props.cpf"));
 		File.SetAttributes(DatPath, FileAttributes.ReadOnly);
