@@ -9,14 +9,14 @@ namespace TELTEVAN
 				System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 				System.IO.BinaryReader binaryReader = new System.IO.BinaryReader(fileStream);
 				byte[] array = new byte[4];
-				fileStream.Position = 6L;
+				fileStream.Position = 6;
 				array = binaryReader.ReadBytes(4);
 				System.Array.Reverse(array);
 				binaryReader.Close();
 				fileStream.Close();
 				return Math.ToDec(CPF.getBytesAsHexString(array, false));
 			}
-			return 0L;
+			return 0;
 		}
 		public static bool ValidCPF(string DatPath)
 		{
@@ -41,11 +41,8 @@ namespace TELTEVAN
 			byte[] bytes = new byte[(int)fileStream.Length];
 			bytes = binaryReader.ReadBytes((int)fileStream.Length);
 			string text = CPF.getBytesAsCharString(bytes);
-			string[] array = text.Split(new char[]
-			{
-				'<'
-			});
-			string[] array2 = new string[(array.Length - 3) / 2];
+			string[] tags = text.Split('<');
+			string[] properties = new string[(tags.Length - 3) / 2];
 			if (text.Substring(0, 22) == "<cGZPropertySetString>")
 			{
 				text = text.Remove(0, 22);
@@ -54,50 +51,41 @@ namespace TELTEVAN
 			{
 				text = text.Remove(0, 44);
 			}
-			int num = 0;
+			int index = 0;
 			while (true)
 			{
 				text = text.Remove(0, text.IndexOf("<", 0));
-				string key;
+				string type;
 				if (text.IndexOf("AnyUint32", 0) < 6 && text.IndexOf("AnyUint32", 0) != -1)
 				{
-					key = "int";
+					type = "int";
 				}
 				else
 				{
 					if (text.IndexOf("AnyString", 0) < 6 && text.IndexOf("AnyString", 0) != -1)
 					{
-						key = "string";
+						type = "string";
 					}
 					else
 					{
 						if (text.IndexOf("AnyFloat32", 0) < 6 && text.IndexOf("AnyFloat32", 0) != -1)
 						{
-							key = "float";
+							type = "float";
 						}
 						else
 						{
-							key = "boolean";
+							type = "boolean";
 						}
 					}
 				}
 				text = text.Remove(0, text.IndexOf("=", 0) + 2);
-				string text2 = text;
-				text2 = text2.Remove(text2.IndexOf("\""), text2.Length - text2.IndexOf("\""));
+				string name = text.Remove(text.IndexOf("\""), text.Length - text.IndexOf("\""));
 				text = text.Remove(0, text.IndexOf(">", 0) + 1);
-				string text3 = text;
-				text3 = text3.Remove(text3.IndexOf("<"), text3.Length - text3.IndexOf("<"));
-				array2[num] = string.Concat(new string[]
-				{
-					key,
-					",",
-					text2,
-					",",
-					text3
-				});
+				string value = text.Remove(text.IndexOf("<"), text.Length - text.IndexOf("<"));
+				properties[index] = type + "," + name + "," + value;
 				text = text.Remove(0, text.IndexOf("<", 0));
 				text = text.Remove(0, 12);
-				num++;
+				index++;
 				if (text.IndexOf("cGZProp", 0) < 6)
 				{
 					break;
@@ -105,25 +93,21 @@ namespace TELTEVAN
 			}
 			fileStream.Close();
 			binaryReader.Close();
-			return array2;
+			return properties;
 		}
 		public static string CreateCPF(string[] DataArray, string DatPath)
 		{
-			long num = (long)DataArray.Length;
+			long count = DataArray.Length;
 			System.IO.FileStream fileStream = new System.IO.FileStream(DatPath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
 			System.IO.BinaryWriter binaryWriter = new System.IO.BinaryWriter(fileStream);
 			byte[] value = CPF.MakeByteArray("e050e7cb0200", 0, false, false);
 			binaryWriter.Write(value);
-			value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(num.ToString()), 4, true, false);
+			value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(count.ToString()), 4, true, false);
 			binaryWriter.Write(value);
-			for (long num2 = 0L; num2 != num; num2 += 1L)
+			for (long i = 0; i != count; i++)
 			{
-				string text = DataArray[num2];
-				string[] array = text.Split(new char[]
-				{
-					','
-				});
-				switch (array[0])
+				string[] fields = DataArray[i].Split(',');
+				switch (fields[0])
 				{
 				case "int":
 					value = CPF.MakeByteArray("EB61E4F7", 0, true, false);
@@ -142,34 +126,34 @@ namespace TELTEVAN
 					binaryWriter.Write(value);
 					break;
 				}
-				value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(array[1].Length.ToString()), 4, true, false);
+				value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(fields[1].Length.ToString()), 4, true, false);
 				binaryWriter.Write(value);
-				value = CPF.MakeByteArray(array[1], 0, false, true);
+				value = CPF.MakeByteArray(fields[1], 0, false, true);
 				binaryWriter.Write(value);
-				if (array[0] == "string")
+				if (fields[0] == "string")
 				{
-					value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(array[2].Length.ToString()), 4, true, false);
+					value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(fields[2].Length.ToString()), 4, true, false);
 					binaryWriter.Write(value);
-					value = CPF.MakeByteArray(array[2], 0, false, true);
+					value = CPF.MakeByteArray(fields[2], 0, false, true);
 					binaryWriter.Write(value);
 				}
 				else
 				{
-					if (array[0] == "boolean")
+					if (fields[0] == "boolean")
 					{
-						value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(array[2]), 1, true, false);
+						value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(fields[2]), 1, true, false);
 						binaryWriter.Write(value);
 					}
 					else
 					{
-						if (array[0] == "int")
+						if (fields[0] == "int")
 						{
-							value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(array[2]), 4, true, false);
+							value = CPF.MakeByteArray(TELTEVAN.Math.ToHex(fields[2]), 4, true, false);
 							binaryWriter.Write(value);
 						}
 						else
 						{
-							value = CPF.MakeByteArray(System.BitConverter.SingleToInt32Bits(float.Parse(array[2], System.Globalization.CultureInfo.InvariantCulture)).ToString("X8"), 4, true, false);
+							value = CPF.MakeByteArray(System.BitConverter.SingleToInt32Bits(float.Parse(fields[2], System.Globalization.CultureInfo.InvariantCulture)).ToString("X8"), 4, true, false);
 							binaryWriter.Write(value);
 						}
 					}
@@ -181,7 +165,7 @@ namespace TELTEVAN
 		}
 		public static string getBytesAsHexString(byte[] byBytes, bool bSpaced)
 		{
-			char[] array = new char[]
+			char[] hexDigits = new char[]
 			{
 				'0',
 				'1',
@@ -200,39 +184,39 @@ namespace TELTEVAN
 				'E',
 				'F'
 			};
-			int num = (int)byBytes.Length * 2;
+			int size = byBytes.Length * 2;
 			if (bSpaced)
 			{
-				num = (int)byBytes.Length * 3;
+				size = byBytes.Length * 3;
 			}
-			char[] array2 = new char[num];
-			for (int i = 0; i < (int)byBytes.Length; i++)
+			char[] chars = new char[size];
+			for (int i = 0; i < byBytes.Length; i++)
 			{
-				int num2 = (int)byBytes[i];
+				int data = byBytes[i];
 				if (bSpaced)
 				{
-					array2[i * 3] = array[num2 >> 4];
-					array2[i * 3 + 1] = array[num2 & 15];
-					array2[i * 3 + 2] = ' ';
+					chars[i * 3] = hexDigits[data >> 4];
+					chars[i * 3 + 1] = hexDigits[data & 15];
+					chars[i * 3 + 2] = ' ';
 				}
 				else
 				{
-					array2[i * 2] = array[num2 >> 4];
-					array2[i * 2 + 1] = array[num2 & 15];
+					chars[i * 2] = hexDigits[data >> 4];
+					chars[i * 2 + 1] = hexDigits[data & 15];
 				}
 			}
-			return new string(array2);
+			return new string(chars);
 		}
 		public static string getBytesAsCharString(byte[] byBytes)
 		{
-			int num = (int)byBytes.Length;
-			char[] array = new char[num];
-			for (int i = 0; i < (int)byBytes.Length; i++)
+			int size = byBytes.Length;
+			char[] chars = new char[size];
+			for (int i = 0; i < byBytes.Length; i++)
 			{
-				int num2 = (int)byBytes[i];
-				array[i] = (char)num2;
+				int data = byBytes[i];
+				chars[i] = (char)data;
 			}
-			return new string(array);
+			return new string(chars);
 		}
 		public static byte[] MakeByteArray(string ToConvert, int FillSize, bool Reverse, bool FromChars)
 		{
@@ -257,8 +241,8 @@ namespace TELTEVAN
 			{
 				if (FromChars)
 				{
-					System.Text.ASCIIEncoding aSCIIEncoding = new System.Text.ASCIIEncoding();
-					array = aSCIIEncoding.GetBytes(ToConvert);
+					System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+					array = encoding.GetBytes(ToConvert);
 					System.Array.Reverse(array);
 				}
 				else
