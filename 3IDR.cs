@@ -148,7 +148,7 @@ namespace TELTEVAN{
             return BreakMe;
         }
 
-        public static string Create3IDR(string[] CrapArray, string Path){
+        public static string Create3IDR(string[] DataArray, string Path){
 
             FileStream myStream = new FileStream(Path, FileMode.Create, FileAccess.ReadWrite); 
             BinaryWriter Writer = new BinaryWriter(myStream);
@@ -157,18 +157,18 @@ namespace TELTEVAN{
             Writer.Write(ToWrite);
             ToWrite = MakeByteArray("2",4,true,false);
             Writer.Write(ToWrite);
-            ToWrite = MakeByteArray(TELTEVAN.Math.ToHex("" + CrapArray.Length),4,true,false);
+            ToWrite = MakeByteArray(TELTEVAN.Math.ToHex("" + DataArray.Length),4,true,false);
             Writer.Write(ToWrite);
             
-            for (int i=0; i < CrapArray.Length; i++){
-                string[] TheseCrap = (CrapArray[i].Split(','));
-                ToWrite = MakeByteArray(TheseCrap[0],0,true,false);    
+            for (int i=0; i < DataArray.Length; i++){
+                string[] Fields = DataArray[i].Split(',');
+                ToWrite = MakeByteArray(Fields[0],0,true,false);    
                 Writer.Write(ToWrite);
-                ToWrite = MakeByteArray(TheseCrap[1],0,true,false);    
+                ToWrite = MakeByteArray(Fields[1],0,true,false);    
                 Writer.Write(ToWrite);
-                ToWrite = MakeByteArray(TheseCrap[2],0,true,false);    
+                ToWrite = MakeByteArray(Fields[2],0,true,false);    
                 Writer.Write(ToWrite);
-                ToWrite = MakeByteArray(TheseCrap[3],0,true,false);    
+                ToWrite = MakeByteArray(Fields[3],0,true,false);    
                 Writer.Write(ToWrite);
             }
             
